@@ -1,0 +1,1 @@
+<%@ Application Inherits="WebApiPorcOcupacion.WebApiApplication" Language="C#" %>
